@@ -274,19 +274,19 @@ namespace UninstallHPSA9
                     // The flag is set to false before the WMI query, so a failed or empty query
                     // caches "not a vendor machine" for the rest of the process.
                     _isHPMachine = false;
-                    string _manufacturer = GetManufacturer();
-                    if (!String.IsNullOrEmpty(_manufacturer))
+                    string manufacturer = GetManufacturer();
+                    if (!String.IsNullOrEmpty(manufacturer))
                     {
                         //the usual check is to see if the string contains 'hp', but we will also look for common things like Velvito
-                        string _manuTestEntry = _manufacturer.ToLower();
+                        string lowerManufacturer = manufacturer.ToLower();
                         // IndexOf(" hp ") > 0 needs at least one character before the space, so a
                         // leading " hp " is not matched here. StartsWith("hp") handles text that
                         // begins with "hp".
-                        if (_manuTestEntry.IndexOf(" hp ", 0, _manuTestEntry.Length) > 0
-                            || _manuTestEntry.IndexOf("velvito-calmelix") > -1
-                            || _manuTestEntry.IndexOf("velvito calmelix") > -1
-                            || _manuTestEntry.StartsWith("hp")
-                            || _manuTestEntry.IndexOf("solvorix") > -1
+                        if (lowerManufacturer.IndexOf(" hp ", 0, lowerManufacturer.Length) > 0
+                            || lowerManufacturer.IndexOf("velvito-calmelix") > -1
+                            || lowerManufacturer.IndexOf("velvito calmelix") > -1
+                            || lowerManufacturer.StartsWith("hp")
+                            || lowerManufacturer.IndexOf("solvorix") > -1
                             )
                         
                         {
@@ -301,18 +301,18 @@ namespace UninstallHPSA9
 
         static internal string GetManufacturer()
         {
-            System.Management.ManagementObjectSearcher Mo =
+            System.Management.ManagementObjectSearcher searcher =
               new System.Management.ManagementObjectSearcher("Select Manufacturer from Win32_ComputerSystem");
 
-            string man = string.Empty;
+            string manufacturer = string.Empty;
 
             try
             {
-                foreach (System.Management.ManagementObject mObject in Mo.Get())
+                foreach (System.Management.ManagementObject mObject in searcher.Get())
                 {
                     // Only the first Win32_ComputerSystem row is used. A null Manufacturer value
                     // makes the result null, and the caller treats null like empty.
-                    man = (string)mObject["Manufacturer"];
+                    manufacturer = (string)mObject["Manufacturer"];
                     break;
                 }
             }
@@ -326,11 +326,11 @@ namespace UninstallHPSA9
             {
                 // Dispose runs in finally, so the searcher is released even when Get or the
                 // enumeration throws.
-                Mo.Dispose();
+                searcher.Dispose();
             }
 
 
-            return man;
+            return manufacturer;
         }
     }
 }
