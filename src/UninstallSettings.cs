@@ -162,13 +162,11 @@ namespace UninstallHPSA9
                 //check to see if the file is already loaded
                 if (document.ChildNodes.Count < 1)
                 {
-                    StreamReader sr = null ;
                     using (Stream stream = System.Reflection.Assembly.GetExecutingAssembly().
                     GetManifestResourceStream(
-                    "UninstallHPSA9" + ".Uninstall_Localize.xml")) {
+                    "UninstallHPSA9.Uninstall_Localize.xml")) {
                     
-                    sr = new StreamReader(stream);
-                    document.LoadXml(sr.ReadToEnd());
+                    document.LoadXml(new StreamReader(stream).ReadToEnd());
                     }
                 }
                 // The XPath is evaluated relative to the root element, so the XML needs a child
@@ -208,7 +206,7 @@ namespace UninstallHPSA9
         {
             try
             {
-                Guid newGuid = new Guid(guidString);
+                new Guid(guidString);
                 return true;
             }
             catch
